@@ -136,6 +136,8 @@ public static class commands
         {
             if (c is Text t && t.enabled)
                 s.Append("text " + t.name + ": " + t.text.TrimEnd('\n').Replace("\n", " | ") + "\n");
+            if (c is InputField f && f.enabled)
+                s.Append("input " + f.name + ": " + f.text + "\n");
             if (c is Button b && b.enabled)
                 s.Append("button " + b.name + (b.interactable ? "" : " (off)") + "\n");
         }

@@ -83,6 +83,8 @@ public static class scenes
         world_listener_script listener = parts.obj("world_listener", null, typeof(Camera), typeof(world_listener_script)).GetComponent<world_listener_script>();
         listener.layer_for_all_cams = -1;
 
+        // Placed before the controls, so their first tank list holds the starting bots.
+        parts.obj("enemy_spawner", null, typeof(enemy_spawner));
         GameObject spectator = parts.obj("spectator", null, typeof(Camera), typeof(spectator_cam_script));
         spectator.tag = "MainCamera";
         enable_controls ec = parts.obj("controls", null, typeof(PhotonView)).AddComponent<enable_controls>();
@@ -149,7 +151,6 @@ public static class scenes
             GameObject crate = parts.obj("crate", null, at, typeof(BoxCollider), typeof(destructible_script));
             crate.transform.localScale = new Vector3(2, 2, 2);
         }
-        parts.obj("enemy_spawner", null, typeof(enemy_spawner));
     }
 
     // The end card: WIN's panel ends the match as a win, the timer's as a loss.

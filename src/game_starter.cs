@@ -63,7 +63,7 @@ public class game_starter : MonoBehaviour
 
     public void settings()
     {
-
+        FindObjectOfType<settings_script>().esc_pressed();
     }
 
     public void quit()
