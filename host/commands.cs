@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The typed commands. Input lines in a row (key, mouse, scroll) play together; the game runs them,
-/// then one frame with nothing held, before any other line.
+/// The typed commands. Input lines in a row (key, mouse, scroll) play together before the next other
+/// line; what they hold is let go, in one frame with nothing held, before the next line that runs the game.
 /// </summary>
 public static class commands
 {
@@ -16,6 +16,7 @@ public static class commands
     static Vector2 mouse_move;
     static int mouse_frames;
     static float scroll;
+    static bool holding;
 
     public static string run(string line)
     {
@@ -39,6 +40,7 @@ public static class commands
                     return "";
                 case "wait":
                     flush();
+                    release();
                     run_frames(frames_of(words[1]));
                     return "";
                 case "show":
@@ -46,6 +48,7 @@ public static class commands
                     return show();
             }
             flush();
+            release();
             switch (words[0])
             {
                 case "click":
@@ -90,7 +93,7 @@ public static class commands
             Engine.step();
     }
 
-    // Plays the pending input lines together, then lets go.
+    // Plays the pending input lines together; what they hold stays held until released.
     public static void flush()
     {
         int n = mouse_frames;
@@ -98,6 +101,8 @@ public static class commands
             n = Math.Max(n, k.frames);
         if (scroll != 0)
             n = Math.Max(n, 1);
+        if (n > 0)
+            release();
         for (int i = 0; i < n && !Engine.quit_requested; i++)
         {
             List<KeyCode> held = new List<KeyCode>();
@@ -109,12 +114,20 @@ public static class commands
             Input.set_frame(held, i < mouse_frames ? mouse_move : new Vector2(0, 0), i == 0 ? scroll : 0);
             Engine.step();
         }
-        Input.set_frame(new KeyCode[0], new Vector2(0, 0), 0);
-        if (n > 0)
-            run_frames(1);
+        holding |= n > 0;
         keys.Clear();
         mouse_frames = 0;
         scroll = 0;
+    }
+
+    // One frame with nothing held, so the input of the last lines is let go.
+    static void release()
+    {
+        if (!holding)
+            return;
+        holding = false;
+        Input.set_frame(new KeyCode[0], new Vector2(0, 0), 0);
+        run_frames(1);
     }
 
     // An active object of that name, or a button labelled so.

@@ -14,7 +14,9 @@ public static class game
         PlayerPrefs.load(prefs_file);
         prefabs.build_all();
         scenes.add_all();
+        // One frame loads the menu, the next runs its Start.
         UnityEngine.SceneManagement.SceneManager.LoadScene("join room");
+        Engine.step();
         Engine.step();
     }
 }

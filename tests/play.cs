@@ -30,6 +30,31 @@ public static class play
         return output;
     }
 
+    // An offline match, its first frames run.
+    public static enable_controls match()
+    {
+        start();
+        run("click offline", "wait 0.5");
+        return find<enable_controls>();
+    }
+
+    // The tank that spawn_tank puts in the match, selected.
+    public static tank_stats spawn()
+    {
+        run("click spawn_tank", "wait 0.1");
+        return find<enable_controls>().stats;
+    }
+
+    // Holds keys for some frames, as the engine reads them.
+    public static void hold(int frames, params KeyCode[] keys)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            Input.set_frame(keys, new Vector2(0, 0), 0);
+            Engine.step();
+        }
+    }
+
     public static T find<T>() where T : Object
     {
         return Object.FindObjectOfType<T>();
