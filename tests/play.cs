@@ -38,6 +38,28 @@ public static class play
         return find<enable_controls>();
     }
 
+    // An offline match with no bots: the spawner and its starting tanks are removed.
+    public static enable_controls quiet_match()
+    {
+        enable_controls controls = match();
+        Object.Destroy(find<enemy_spawner>().gameObject);
+        foreach (tank_stats t in Object.FindObjectsOfType<tank_stats>())
+        {
+            Object.Destroy(t.gameObject);
+        }
+        run("wait 0.1");
+        return controls;
+    }
+
+    // A tank from the match's own prefabs, placed where a test wants it.
+    public static tank_stats place(string tank_name, Vector3 position, float yaw)
+    {
+        GameObject prefab = Resources.Load<GameObject>("TANKS/" + tank_name);
+        tank_stats tank = Object.Instantiate(prefab, position, Quaternion.Euler(0, yaw, 0)).GetComponent<tank_stats>();
+        enable_controls.REFRESH_TANKLIST();
+        return tank;
+    }
+
     // The tank that spawn_tank puts in the match, selected.
     public static tank_stats spawn()
     {
