@@ -92,7 +92,7 @@ public static class prefabs
         return b.gameObject;
     }
 
-    // One builder for every tank: hull plates, a turret with its gun, a label, and the seats (the
+    // One builder for every tank, its root at the middle of the hull: hull plates, a turret with its gun, a label, and the seats (the
     // player's driver and gunner seats, or a bot's driver with its gunner below it).
     public static GameObject tank(kind k)
     {
@@ -114,22 +114,24 @@ public static class prefabs
         root.AddComponent<tank_engine_sound>();
 
         Transform t = root.transform;
-        parts.plate("front_plate", t, new Vector3(0, 1, 2.5f), new Vector3(3, 1.2f, 0.2f), k.front);
-        parts.plate("rear_plate", t, new Vector3(0, 1, -2.5f), new Vector3(3, 1.2f, 0.2f), k.side * 0.75f);
-        parts.plate("roof", t, new Vector3(0, 1.65f, 0), new Vector3(3, 0.1f, 4.8f), k.side * 0.5f);
-        MeshRenderer left = parts.plate("left_track", t, new Vector3(-1.7f, 0.6f, 0), new Vector3(0.4f, 1.2f, 5.2f), k.side).GetComponent<MeshRenderer>();
-        MeshRenderer right = parts.plate("right_track", t, new Vector3(1.7f, 0.6f, 0), new Vector3(0.4f, 1.2f, 5.2f), k.side).GetComponent<MeshRenderer>();
+        parts.plate("front_plate", t, new Vector3(0, 0, 2.5f), new Vector3(3, 1.2f, 0.2f), k.front);
+        parts.plate("rear_plate", t, new Vector3(0, 0, -2.5f), new Vector3(3, 1.2f, 0.2f), k.side * 0.75f);
+        parts.plate("roof", t, new Vector3(0, 0.65f, 0), new Vector3(3, 0.1f, 4.8f), k.side * 0.5f);
+        MeshRenderer left = parts.plate("left_track", t, new Vector3(-1.7f, -0.2f, 0), new Vector3(0.4f, 1.2f, 5.2f), k.side).GetComponent<MeshRenderer>();
+        MeshRenderer right = parts.plate("right_track", t, new Vector3(1.7f, -0.2f, 0), new Vector3(0.4f, 1.2f, 5.2f), k.side).GetComponent<MeshRenderer>();
         left.GetComponent<armor>().isTrack = true;
         right.GetComponent<armor>().isTrack = true;
-        GameObject turret = parts.obj("turret", t, new Vector3(0, 1.7f, 0), typeof(PhotonView));
+        GameObject turret = parts.obj("turret", t, new Vector3(0, 0.7f, 0), typeof(PhotonView));
         turret.AddComponent<sync_rotation>().sync_y = true;
         parts.plate("turret_front", turret.transform, new Vector3(0, 0.5f, 1.1f), new Vector3(2, 1, 0.2f), k.front * 1.25f);
         GameObject gun = parts.obj("gun", turret.transform, new Vector3(0, 0.5f, 1.2f));
         gun.AddComponent<sync_rotation>().sync_x = true;
         GameObject muzzle = parts.obj("muzzle", gun.transform, new Vector3(0, 0, 2.5f));
         GameObject sight = parts.obj("sight", turret.transform, new Vector3(0, 1.2f, 0));
-        GameObject mg = parts.obj("mg", t, new Vector3(0.8f, 1.3f, 2.6f));
+        GameObject mg = parts.obj("mg", t, new Vector3(0.8f, 0.3f, 2.6f));
         label(stats);
+        // The probe comes before the bot's driver, so its Start has run when the driver places it.
+        GameObject probe = k.bot ? parts.obj("waypoint", t, typeof(BoxCollider)) : null;
 
         GameObject driver = parts.obj("driver", t);
         tank_driving_script drive = driver.AddComponent<tank_driving_script>();
@@ -168,7 +170,6 @@ public static class prefabs
         drive.GUNNER_CTRLS = g;
         if (k.bot)
         {
-            GameObject probe = parts.obj("waypoint", t, typeof(BoxCollider));
             probe.layer = LayerMask.NameToLayer("Ignore Raycast");
             probe.transform.localScale = new Vector3(3, 2, 5);
             probe.GetComponent<BoxCollider>().isTrigger = true;
@@ -189,7 +190,7 @@ public static class prefabs
         gun_cam.tag = "MainCamera";
         g.guncam = gun_cam.GetComponent<Camera>();
         drive.press_r_image = parts.image("press_r", driver.transform).gameObject;
-        driver_mg_script mg_aim = parts.obj("mg_aim", driver.transform, new Vector3(0.8f, 1.3f, 2.6f)).AddComponent<driver_mg_script>();
+        driver_mg_script mg_aim = parts.obj("mg_aim", driver.transform, new Vector3(0.8f, 0.3f, 2.6f)).AddComponent<driver_mg_script>();
         mg_aim.MG = mg;
 
         Transform hud = parts.ui("gunner_hud", gunner.transform, typeof(Canvas)).transform;
@@ -244,7 +245,7 @@ public static class prefabs
         root.AddComponent<hp_script>().hp = 10;
         root.AddComponent<person_script>();
         person_gun g = root.AddComponent<person_gun>();
-        g.shot_loc = parts.obj("muzzle", root.transform, new Vector3(0, 0.3f, 1));
+        g.shot_loc = parts.obj("muzzle", root.transform, new Vector3(0, 0.6f, 0));
         g.bullet = bullet;
         g.sound = parts.audio(root, "rifle");
         return root;

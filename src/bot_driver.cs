@@ -64,8 +64,8 @@ public class bot_driver : MonoBehaviour
     }
 
     /// <summary>
-    /// Reschedules itself only for type 0; the second branch tests the same value, so it never
-    /// runs.
+    /// Reschedules itself every 20-40 s for type 0 and every 5-15 s for type 1; other types stop
+    /// only once.
     /// </summary>
     public void occasional_stop()
     {
@@ -75,7 +75,7 @@ public class bot_driver : MonoBehaviour
         {
             Invoke("occasional_stop", Random.Range(20, 40));
         }
-        else if (type == 0)
+        else if (type == 1)
         {
             Invoke("occasional_stop", Random.Range(5, 15));
         }

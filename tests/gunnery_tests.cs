@@ -100,7 +100,7 @@ public class gunnery_tests
     public void a_track_hit_under_100_damage_is_halved()
     {
         (tank_stats mine, gun_script gun, tank_stats target) = gunner_facing_target();
-        target.transform.position += new Vector3(1.7f, 1.5f, 0);
+        target.transform.position += new Vector3(1.7f, 1.4f, 0);
         play.run("wait 0.2", "key Mouse0", "wait 0.05");
         Assert.Equal(target.max_hp - (int)(gun.damage / 2), target.hp_counter.hp);
     }

@@ -56,8 +56,22 @@ public static class play
     {
         GameObject prefab = Resources.Load<GameObject>("TANKS/" + tank_name);
         tank_stats tank = Object.Instantiate(prefab, position, Quaternion.Euler(0, yaw, 0)).GetComponent<tank_stats>();
+        // owned by this player, as enemy_spawner makes its tanks
+        foreach (Photon.Pun.PhotonView view in tank.GetComponentsInChildren<Photon.Pun.PhotonView>())
+        {
+            view.OwnerActorNr = Photon.Pun.PhotonNetwork.LocalPlayer.ActorNumber;
+        }
         enable_controls.REFRESH_TANKLIST();
         return tank;
+    }
+
+    // A box that is neither ground nor armour, in the way of bots and shots.
+    public static GameObject wall(Vector3 position, Vector3 size)
+    {
+        GameObject go = new GameObject("wall", typeof(BoxCollider));
+        go.transform.position = position;
+        go.transform.localScale = size;
+        return go;
     }
 
     // The tank that spawn_tank puts in the match, selected.
