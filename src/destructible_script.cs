@@ -34,7 +34,7 @@ public class destructible_script : MonoBehaviour
 
     private void OnCollisionEnter(Collision other)
     {
-
+        try_give_rb();
     }
 
     public void allow_destruction()
