@@ -116,7 +116,13 @@ public class gunnery_tests
         Assert.Equal(1e9f - gun.damage * 0.05f, front.thickness);
         Assert.Equal(Color.black, HIT_MARKER.pic.color);
         Assert.True(HIT_MARKER.pic.enabled);
-        Assert.Equal("ricochet", Object.FindObjectOfType<sound_obj_script>().sound.name);
+        sound_obj_script sound = Object.FindObjectOfType<sound_obj_script>();
+        Assert.Equal("ricochet", sound.sound.name);
+        Physics.Raycast(gun.shot_loc.transform.position, gun.shot_loc.transform.forward, out RaycastHit hit, 1000);
+        Assert.True(Vector3.Distance(hit.point, sound.transform.position) < 0.5f);
+        Assert.Equal((15, AAA.sfx_vol), (sound.GetComponent<AudioSource>().minDistance, sound.GetComponent<AudioSource>().volume));
+        play.run("wait 2.1");
+        Assert.False(sound);
     }
 
     [Fact]

@@ -271,7 +271,10 @@ namespace UnityEngine
         internal static void destroy(Object obj)
         {
             if (obj && !obj.is_asset && !to_destroy.Contains(obj))
+            {
+                obj.doomed = true;
                 to_destroy.Add(obj);
+            }
         }
 
         static void destroy_now(Object obj)
@@ -334,6 +337,16 @@ namespace UnityEngine
         }
 
         static List<MonoBehaviour> live_behaviours() => find_all<MonoBehaviour>();
+
+        static bool doomed(MonoBehaviour mb)
+        {
+            for (Transform t = mb.transform; !(t is null); t = t.parent)
+            {
+                if (t.gameObject.doomed)
+                    return true;
+            }
+            return mb.doomed;
+        }
 
         internal static void invoke(MonoBehaviour target, string method, float time, float repeat)
         {
@@ -413,7 +426,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour mb in live_behaviours())
             {
-                if (mb.enabled && !mb.started && mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy)
+                if (mb.enabled && !mb.started && mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy && !doomed(mb))
                 {
                     mb.started = true;
                     send(mb, "Start");
@@ -422,7 +435,7 @@ namespace UnityEngine
             Physics.simulate();
             foreach (MonoBehaviour mb in live_behaviours())
             {
-                if (mb.enabled && mb.started && !mb.destroyed && mb.gameObject.activeInHierarchy)
+                if (mb.enabled && mb.started && !mb.destroyed && mb.gameObject.activeInHierarchy && !doomed(mb))
                     send(mb, "Update");
             }
             run_invocations();
@@ -437,7 +450,7 @@ namespace UnityEngine
             {
                 if (!invocations.Contains(i))
                     continue;
-                if (!i.target)
+                if (!i.target || doomed(i.target))
                 {
                     invocations.Remove(i);
                     continue;

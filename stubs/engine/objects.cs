@@ -12,6 +12,8 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool is_asset;
+        // Destroy was called: the object lives to the end of the frame but gets no more Update.
+        [NonSerialized] internal bool doomed;
         string object_name;
 
         public virtual string name { get => object_name; set => object_name = value; }
