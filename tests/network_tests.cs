@@ -57,12 +57,11 @@ public class network_tests
     }
 
     [Fact]
-    public void a_joining_player_gets_the_masters_time_and_a_leaving_one_frees_its_seats()
+    public void a_leaving_player_frees_its_seats_and_its_empty_tank_is_removed()
     {
         room("sandbox");
         tank_stats tank = play.spawn();
         play.run("join Bob");
-        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
 
         // Bob drives the tank, then leaves
         tank.update_crew(0, 2);

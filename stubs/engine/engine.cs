@@ -359,7 +359,7 @@ namespace UnityEngine
         }
 
         // Runs an action at the start of the next frame.
-        public static void next_frame(Action action) => next_frame_actions.Add(action);
+        internal static void next_frame(Action action) => next_frame_actions.Add(action);
 
         static MethodInfo find_method(Type type, string name)
         {

@@ -44,11 +44,8 @@ namespace Photon.Pun
     {
         All,
         Others,
-        MasterClient,
         AllBuffered,
         OthersBuffered,
-        AllViaServer,
-        AllBufferedViaServer,
     }
 
     [AttributeUsage(AttributeTargets.Method)]
@@ -93,8 +90,6 @@ namespace Photon.Pun
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {
             if (!PhotonNetwork.InRoom || target == RpcTarget.Others || target == RpcTarget.OthersBuffered)
-                return;
-            if (target == RpcTarget.MasterClient && !PhotonNetwork.IsMasterClient)
                 return;
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
