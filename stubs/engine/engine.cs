@@ -12,10 +12,13 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
+        internal static readonly HashSet<GameObject> kept = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
         static readonly List<Object> to_destroy = new List<Object>();
         static readonly List<Action> next_frame_actions = new List<Action>();
-        static readonly List<invocation> invocations = new List<invocation>();
+        // Pending invokes, soonest first, and each script's own, for cancelling.
+        static readonly PriorityQueue<invocation, (double, long)> invocations = new PriorityQueue<invocation, (double, long)>();
+        static readonly Dictionary<MonoBehaviour, HashSet<invocation>> invocations_of = new Dictionary<MonoBehaviour, HashSet<invocation>>(ReferenceEqualityComparer.Instance);
+        static long invocation_count;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         // While above zero, new components wait for the Awake of the whole scene or clone.
         static int holding_awake;
@@ -29,6 +32,7 @@ namespace UnityEngine
             public string method;
             public double due;
             public float repeat;
+            public bool cancelled;
         }
 
         // Builds prefabs and other assets: they never run a life cycle and are never found.
@@ -173,7 +177,7 @@ namespace UnityEngine
         internal static T instantiate<T>(T original, Transform parent, bool place, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject copy;
             holding_awake++;
             try
@@ -299,6 +303,8 @@ namespace UnityEngine
                     {
                         if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed)
                             send(mb, "OnDestroy");
+                        if (c is MonoBehaviour gone)
+                            cancel_invoke(gone, null);
                         c.destroyed = true;
                     }
                     g.destroyed = true;
@@ -314,6 +320,7 @@ namespace UnityEngine
                     disable_behaviour(mb);
                     if (mb.awoken)
                         send(mb, "OnDestroy");
+                    cancel_invoke(mb, null);
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
@@ -350,12 +357,22 @@ namespace UnityEngine
 
         internal static void invoke(MonoBehaviour target, string method, float time, float repeat)
         {
-            invocations.Add(new invocation { target = target, method = method, due = Time.time_now + time, repeat = repeat });
+            invocation i = new invocation { target = target, method = method, due = Time.time_now + time, repeat = repeat };
+            invocations.Enqueue(i, (i.due, invocation_count++));
+            if (!invocations_of.TryGetValue(target, out HashSet<invocation> mine))
+                invocations_of[target] = mine = new HashSet<invocation>();
+            mine.Add(i);
         }
 
         internal static void cancel_invoke(MonoBehaviour target, string method)
         {
-            invocations.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
+            if (!invocations_of.TryGetValue(target, out HashSet<invocation> mine))
+                return;
+            foreach (invocation i in mine)
+                i.cancelled |= method == null || i.method == method;
+            mine.RemoveWhere(i => i.cancelled);
+            if (mine.Count == 0)
+                invocations_of.Remove(target);
         }
 
         // Runs an action at the start of the next frame.
@@ -442,25 +459,25 @@ namespace UnityEngine
             end_frame();
         }
 
+        // Calls what is due, soonest first; what these calls invoke anew waits for the next frame.
         static void run_invocations()
         {
-            List<invocation> due = invocations.FindAll(i => i.due <= Time.time_now);
-            due.Sort((a, b) => a.due.CompareTo(b.due));
-            foreach (invocation i in due)
+            long before = invocation_count;
+            while (invocations.TryPeek(out invocation i, out (double due, long order) at) && at.due <= Time.time_now && at.order < before)
             {
-                if (!invocations.Contains(i))
+                invocations.Dequeue();
+                if (i.cancelled)
                     continue;
-                if (!i.target || doomed(i.target))
-                {
-                    invocations.Remove(i);
-                    continue;
-                }
                 if (i.repeat > 0)
+                {
                     i.due += i.repeat;
+                    invocations.Enqueue(i, (i.due, invocation_count++));
+                }
                 else
-                    invocations.Remove(i);
-                MethodInfo m = find_method(i.target.GetType(), i.method);
-                if (m == null)
+                    invocations_of[i.target].Remove(i);
+                if (doomed(i.target))
+                    continue;
+                if (find_method(i.target.GetType(), i.method) == null)
                     Debug.Log("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
                 else
                     send(i.target, i.method);
@@ -476,7 +493,6 @@ namespace UnityEngine
                 foreach (Object o in list)
                     destroy_now(o);
             }
-            invocations.RemoveAll(i => !i.target);
             SceneManagement.SceneManager.load_pending();
             Input.end_frame();
         }
@@ -509,6 +525,7 @@ namespace UnityEngine
             kept.Clear();
             to_destroy.Clear();
             invocations.Clear();
+            invocations_of.Clear();
             next_frame_actions.Clear();
             quit_requested = false;
             Time.timeScale = 1;
