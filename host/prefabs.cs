@@ -8,17 +8,17 @@ using UnityEngine.UI;
 /// </summary>
 public static class prefabs
 {
-    public static GameObject bang;
-    public static GameObject bullet;
+    static GameObject bang;
+    static GameObject bullet;
+    static Material track;
     public static GameObject sound_obj;
     public static GameObject tank_button;
-    public static Material track;
 
     static readonly string[] clips = { "ricochet", "ricochet light", "explode", "cannon", "heavy cannon", "autocannon", "rifle",
         "hit marker", "damage", "bounce", "message", "engine", "menu music", "match music", "victory", "defeat" };
 
     // What each tank is: the player's two, then the bots that enemy_spawner loads by name.
-    public struct kind
+    struct kind
     {
         public string name;
         public bool bot;
@@ -34,7 +34,7 @@ public static class prefabs
         public string clip;
     }
 
-    public static readonly kind[] tanks =
+    static readonly kind[] tanks =
     {
         new kind { name = "Mk.Light", hp = 100, speed = 12, front = 40, side = 20, damage = 30, pen = 70, reload = 3, clip = "cannon" },
         new kind { name = "Sidewinder", hp = 150, speed = 9, front = 60, side = 30, damage = 45, pen = 90, reload = 5, clip = "heavy cannon" },
@@ -94,7 +94,7 @@ public static class prefabs
 
     // One builder for every tank, its root at the middle of the hull: hull plates, a turret with its gun, a label, and the seats (the
     // player's driver and gunner seats, or a bot's driver with its gunner below it).
-    public static GameObject tank(kind k)
+    static GameObject tank(kind k)
     {
         GameObject root = parts.obj(k.name, null, typeof(Rigidbody), typeof(PhotonView), typeof(hp_script));
         root.GetComponent<Rigidbody>().mass = 20000;
