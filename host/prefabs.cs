@@ -68,7 +68,6 @@ public static class prefabs
             foreach (kind k in tanks)
                 Resources.add("TANKS/" + k.name, tank(k));
             Resources.add("TANKS/person", person());
-            return 0;
         });
     }
 
@@ -92,8 +91,9 @@ public static class prefabs
         return b.gameObject;
     }
 
-    // One builder for every tank, its root at the middle of the hull: hull plates, a turret with its gun, a label, and the seats (the
-    // player's driver and gunner seats, or a bot's driver with its gunner below it).
+    // One builder for every tank, its root at the middle of the hull: hull plates, a turret
+    // with its gun, a label, and the seats (the player's driver and gunner seats, or a bot's
+    // driver with its gunner below it).
     static GameObject tank(kind k)
     {
         GameObject root = parts.obj(k.name, null, typeof(Rigidbody), typeof(PhotonView), typeof(hp_script));
@@ -103,7 +103,6 @@ public static class prefabs
         stats.bot = k.bot;
         stats.enemy = k.enemy;
         stats.view = root.GetComponent<PhotonView>();
-        stats.hp_counter = root.GetComponent<hp_script>();
         stats.max_hp = k.hp;
         stats.max_speed = k.speed;
         stats.acc = k.speed / 3;
@@ -193,7 +192,7 @@ public static class prefabs
         driver_mg_script mg_aim = parts.obj("mg_aim", driver.transform, new Vector3(0.8f, 0.3f, 2.6f)).AddComponent<driver_mg_script>();
         mg_aim.MG = mg;
 
-        Transform hud = parts.ui("gunner_hud", gunner.transform, typeof(Canvas)).transform;
+        Transform hud = parts.ui("gunner_hud", gunner.transform).transform;
         g.scope_vignette = parts.image("scope", hud).gameObject;
         g.reload_bars = parts.ui("reload_bar", hud, typeof(reload_bars_script)).GetComponent<reload_bars_script>();
         g.reload_text = parts.text("reload_text", hud, "").gameObject.AddComponent<reload_text_script>();
@@ -222,7 +221,6 @@ public static class prefabs
     static void label(tank_stats stats)
     {
         tank_label_ui l = parts.ui("label", stats.transform, typeof(Canvas)).AddComponent<tank_label_ui>();
-        l.stats = stats;
         l.allobjs = parts.ui("label_objs", l.transform);
         Transform at = l.allobjs.transform;
         l.text_tankname = parts.text("label_tank", at, "");
@@ -247,7 +245,7 @@ public static class prefabs
         person_gun g = root.AddComponent<person_gun>();
         g.shot_loc = parts.obj("muzzle", root.transform, new Vector3(0, 0.6f, 0));
         g.bullet = bullet;
-        g.sound = parts.audio(root, "rifle");
+        parts.audio(root, "rifle");
         return root;
     }
 }

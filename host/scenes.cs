@@ -42,7 +42,7 @@ public static class scenes
         Transform canvas = common("menu");
         parts.obj("coin_giver", null, typeof(coin_giver));
         parts.obj("menu_camera", null, new Vector3(0, 2, -8), typeof(Camera), typeof(mainmen_cam)).tag = "MainCamera";
-        parts.obj("menu_turret", parts.obj("menu_tank", null).transform, new Vector3(0, 1.7f, 0), typeof(mainmen_turret));
+        parts.obj("menu_turret", null, new Vector3(0, 1.7f, 0), typeof(mainmen_turret));
         parts.audio(parts.obj("menu_music", null), "menu music").gameObject.AddComponent<music_script>().for_menu = true;
 
         GameObject menu = parts.obj("menu_scripts", null, typeof(join_room));
@@ -78,7 +78,6 @@ public static class scenes
         ground.isStatic = true;
         parts.audio(parts.obj("match_music", null), "match music").gameObject.AddComponent<music_script>();
         GameObject minimap_cam = parts.obj("minimap_camera", null, new Vector3(0, 300, 0), typeof(Camera));
-        minimap_cam.transform.forward = Vector3.down;
         parts.obj("minimap", null, typeof(minimap_script)).GetComponent<minimap_script>().the_cam = minimap_cam;
         world_listener_script listener = parts.obj("world_listener", null, typeof(Camera), typeof(world_listener_script)).GetComponent<world_listener_script>();
         listener.layer_for_all_cams = -1;
@@ -163,7 +162,7 @@ public static class scenes
         parts.text("result", panel.transform, win ? "Victory" : "Time is up");
         card.scoreboard = parts.text("scoreboard", panel.transform, "");
         card.damageboard = parts.text("damageboard", panel.transform, "");
-        card.sound = parts.audio(panel, win ? "victory" : "defeat");
+        parts.audio(panel, win ? "victory" : "defeat");
         parts.button("main_menu", panel.transform, "Main menu", card.return_to_main_menu);
         panel.SetActive(false);
         return panel;

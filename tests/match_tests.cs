@@ -130,13 +130,14 @@ public class match_tests
         Assert.Equal(Camera.main.transform.position, listener.transform.position);
         Assert.Equal(Camera.main.fieldOfView, listener.fieldOfView);
 
+        // the camera looks 40 degrees right of the hull, and the turret has turned to it
         tank.transform.rotation = Quaternion.Euler(0, 30, 0);
+        tank.GetComponentInChildren<gun_script>().camangle = 70;
         tank.hp_counter.hp = tank.max_hp / 4f;
-        play.run("wait 0.1");
+        play.run("wait 1.5");
         tank_orientation_ui orientation = tank.GetComponentInChildren<tank_orientation_ui>();
-        float cam_y = orientation.cam.transform.eulerAngles.y;
-        Assert.Equal(Mathf.DeltaAngle(0, cam_y - 30), Mathf.DeltaAngle(0, orientation.ui_tank.transform.eulerAngles.z), 1);
-        Assert.Equal(Mathf.DeltaAngle(0, cam_y - orientation.turret.transform.eulerAngles.y), Mathf.DeltaAngle(0, orientation.ui_turret.transform.eulerAngles.z), 1);
+        Assert.Equal(40, Mathf.DeltaAngle(0, orientation.ui_tank.transform.eulerAngles.z), 1);
+        Assert.Equal(0, Mathf.DeltaAngle(0, orientation.ui_turret.transform.eulerAngles.z), 1);
         Color box = tank.GetComponentInChildren<ui_hp_box_fill_script>().pic.color;
         Assert.Equal((0.75f, 0.25f), (box.r, box.g));
     }

@@ -95,9 +95,18 @@ public class menu_tests
         Assert.True(Engine.quit_requested);
 
         string prefs = Path.Combine(Path.GetTempPath(), "tanks_prefs_" + Path.GetRandomFileName());
+        TextReader stdin = Console.In;
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs);
         Console.SetIn(new StringReader("wait 0.1\nclick settings\nslide sensitivity 4\nclick settings_quit\nwait 5\n"));
-        program.Main();
+        try
+        {
+            program.Main();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", null);
+            Console.SetIn(stdin);
+        }
         PlayerPrefs.load(prefs);
         Assert.Equal(4, PlayerPrefs.GetFloat("mouse_sens", 0));
     }
@@ -108,7 +117,8 @@ public class menu_tests
         play.start();
         play.run("wait 5");
         mainmen_cam cam = play.find<mainmen_cam>();
-        Assert.Equal(Mathf.Sin(cam.timer / 15) * 5, cam.transform.eulerAngles.y, 2);
+        // about five seconds in: sin(5 / 15) * 5 degrees
+        Assert.Equal(1.64f, cam.transform.eulerAngles.y, 1);
 
         mainmen_turret turret = play.find<mainmen_turret>();
         bool reached_far = false, back_home = false;

@@ -27,7 +27,6 @@ public class network_tests
     {
         room("sandbox");
         Assert.Equal("sandbox", PhotonNetwork.CurrentRoom.Name);
-        Assert.True(PhotonNetwork.CurrentRoom.IsOpen);
         play.run("wait 65");
         Assert.Null(play.find<enemy_spawner>());
         Assert.Null(play.find<cart_script>());

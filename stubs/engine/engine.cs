@@ -36,12 +36,12 @@ namespace UnityEngine
         }
 
         // Builds prefabs and other assets: they never run a life cycle and are never found.
-        public static T build_asset<T>(Func<T> make)
+        public static void build_asset(Action make)
         {
             building_assets = true;
             try
             {
-                return make();
+                make();
             }
             finally
             {
@@ -304,7 +304,7 @@ namespace UnityEngine
                         if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed)
                             send(mb, "OnDestroy");
                         if (c is MonoBehaviour gone)
-                            cancel_invoke(gone, null);
+                            cancel_invoke(gone);
                         c.destroyed = true;
                     }
                     g.destroyed = true;
@@ -320,7 +320,7 @@ namespace UnityEngine
                     disable_behaviour(mb);
                     if (mb.awoken)
                         send(mb, "OnDestroy");
-                    cancel_invoke(mb, null);
+                    cancel_invoke(mb);
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
@@ -364,15 +364,12 @@ namespace UnityEngine
             mine.Add(i);
         }
 
-        internal static void cancel_invoke(MonoBehaviour target, string method)
+        internal static void cancel_invoke(MonoBehaviour target)
         {
-            if (!invocations_of.TryGetValue(target, out HashSet<invocation> mine))
+            if (!invocations_of.Remove(target, out HashSet<invocation> mine))
                 return;
             foreach (invocation i in mine)
-                i.cancelled |= method == null || i.method == method;
-            mine.RemoveWhere(i => i.cancelled);
-            if (mine.Count == 0)
-                invocations_of.Remove(target);
+                i.cancelled = true;
         }
 
         // Runs an action at the start of the next frame.
@@ -537,7 +534,6 @@ namespace UnityEngine
         internal static double time_now;
         internal static double real_now;
         public static float deltaTime { get; private set; }
-        public static float time => (float)time_now;
         public static float timeScale = 1;
         public static float fixedDeltaTime = 0.02f;
 
@@ -551,11 +547,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, RightShift, LeftControl, Home,
-        Mouse0, Mouse1, Mouse2,
+        Return, Escape, Alpha0, Alpha1, Alpha2, A, D, M, R, S, W, LeftShift, Mouse0, Mouse1,
     }
 
     public static class Input
@@ -620,9 +612,8 @@ namespace UnityEngine
                 string[] parts = line.Split('\t', 3);
                 if (parts.Length < 3)
                     continue;
-                string value = parts[2].Replace("\\n", "\n").Replace("\\\\", "\\");
-                values[parts[1]] = parts[0] == "int" ? int.Parse(value, CultureInfo.InvariantCulture)
-                    : parts[0] == "float" ? float.Parse(value, CultureInfo.InvariantCulture) : (object)value;
+                values[parts[1]] = parts[0] == "int" ? int.Parse(parts[2], CultureInfo.InvariantCulture)
+                    : parts[0] == "float" ? float.Parse(parts[2], CultureInfo.InvariantCulture) : (object)parts[2];
             }
         }
 
@@ -632,8 +623,7 @@ namespace UnityEngine
             foreach (KeyValuePair<string, object> pair in values)
             {
                 string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
-                string value = Convert.ToString(pair.Value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("\n", "\\n");
-                lines.Add(type + "\t" + pair.Key + "\t" + value);
+                lines.Add(type + "\t" + pair.Key + "\t" + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             }
             File.WriteAllLines(file, lines);
         }

@@ -219,8 +219,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.invoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.cancel_invoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.cancel_invoke(this, methodName);
+        public void CancelInvoke() => Engine.cancel_invoke(this);
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -118,11 +118,11 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : Behaviour
     {
-        public GameObject currentSelectedGameObject { get; private set; }
-
         // The first enabled event system on an active object.
         public static EventSystem current => Engine.find_all<EventSystem>().Find(e => e.enabled);
 
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+        public void SetSelectedGameObject(GameObject selected)
+        {
+        }
     }
 }

@@ -193,13 +193,16 @@ namespace Photon.Pun
 
         public static void LoadLevel(string levelName) => UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
 
-        // Out of the room, the client is back on the master server.
+        // The next frame the client is out of the room and back on the master server.
         public static bool LeaveRoom(bool becomeInactive = true)
         {
             if (!InRoom)
                 return false;
-            CurrentRoom = null;
-            Engine.next_frame(() => callback(c => c.OnConnectedToMaster()));
+            Engine.next_frame(() =>
+            {
+                CurrentRoom = null;
+                callback(c => c.OnConnectedToMaster());
+            });
             return true;
         }
 
