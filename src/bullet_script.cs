@@ -113,6 +113,12 @@ public class bullet_script : MonoBehaviour
                         HIT_MARKER.BOUNCE_PLAY();
                         AAA.SCORE += damage / 33f;
                     }
+                    tank_stats st = hit.transform.GetComponentInParent<tank_stats>();
+                    if (st && ((st.GUNNER_CTRLS != null && st.GUNNER_CTRLS.activeSelf) ||
+                        (st.DRIVER_CTRLS != null && st.DRIVER_CTRLS.activeSelf)))
+                    {
+                        TAKING_DAMAGE.TAKE_BOUNCE(damage);
+                    }
                 }
             }
         }

@@ -136,6 +136,21 @@ public class gunnery_tests
         Assert.Equal("-17", mine.GetComponentInChildren<tank_label_ui>().lost_hp_text.text);
         Assert.False(TAKING_DAMAGE.pic.enabled);
         Assert.Contains("text hp_lost_text: \n", play.run("wait 2.5", "show"));
+
+        // a bot's shot that ricochets off the player's tank flashes black
+        foreach (armor a in mine.GetComponentsInChildren<armor>())
+        {
+            a.thickness = 1e9f;
+        }
+        play.place("Mk.L Enemy", mine.transform.position + new Vector3(0, 0, -30), 0);
+        for (int i = 0; i < 40 && !TAKING_DAMAGE.pic.enabled; i++)
+        {
+            play.run("wait 0.25");
+        }
+        Color flash = TAKING_DAMAGE.pic.color;
+        Assert.Equal((0f, 0f, 0f), (flash.r, flash.g, flash.b));
+        Assert.Equal("bounce", TAKING_DAMAGE.sound.clip.name);
+        Assert.Equal(mine.max_hp - 17, mine.hp_counter.hp);
     }
 
     [Fact]
