@@ -8,13 +8,17 @@ public class bot_tests
     public void waves_bring_bot_tanks_and_infantry_up_to_their_caps()
     {
         play.match();
-        Assert.Equal(new Vector3(20, 2, 20), enable_controls.FRIENDLY_TANKS.Single().transform.position);
-        Assert.Equal(new Vector3(-7, 4, 50), enable_controls.RED_TANKS.Single().transform.position);
+        Assert.Single(enable_controls.FRIENDLY_TANKS);
+        Assert.Single(enable_controls.RED_TANKS);
         Assert.Empty(enable_controls.ALL_PEOPLE);
 
         play.run("wait 3");
         Assert.InRange(enable_controls.ALL_PEOPLE.Length, 1, 7);
         Assert.InRange(enable_controls.RED_TANKS.Count, 2, 5);
+        // all of them land on the ground
+        play.run("wait 3");
+        Assert.All(enable_controls.RED_TANKS.Concat(enable_controls.FRIENDLY_TANKS), t => Assert.Equal(0.8f, t.transform.position.y, 2));
+        Assert.All(enable_controls.ALL_PEOPLE, p => Assert.InRange(p.transform.position.y, 0.7f, 1));
 
         // over the cap, the next wave adds no tank
         for (int i = 0; i < 6; i++)
@@ -159,23 +163,26 @@ public class bot_tests
         Assert.False(person);
     }
 
-    [Fact]
-    public void a_body_over_twice_its_mass_crushes_infantry_by_its_energy()
+    // The player drives a tank of that mass at a person standing 30 units ahead, until they meet.
+    static person_script run_over(float mass)
     {
-        (tank_stats tank, person_script person) = infantry(new Vector3(0, 1, 30));
-        // the tank's front plate, and no other, reaches the person
-        tank.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 1);
-        tank.transform.position = new Vector3(0, 1, 27.25f);
-        person.transform.position = new Vector3(0, 1, 30);
-        Engine.step();
-        Assert.Equal(10 - 0.5f * 20000 * 1 / 10000, person.hp.hp);
+        play.quiet_match();
+        tank_stats tank = play.spawn();
+        tank.GetComponent<Rigidbody>().mass = mass;
+        play.run("key Alpha1", "wait 0.1");
+        person_script person = Object.Instantiate(Resources.Load<GameObject>("TANKS/person"), tank.transform.position + new Vector3(0, 0.1f, 30), Quaternion.identity).GetComponent<person_script>();
+        for (int i = 0; i < 100 && person && Vector3.Distance(person.transform.position, tank.transform.position) > 2; i++)
+        {
+            play.drive_toward(tank, person.transform.position, 0);
+        }
+        return person;
+    }
 
-        (tank, person) = infantry(new Vector3(0, 1, 30));
-        tank.GetComponent<Rigidbody>().mass = 160;
-        tank.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 100);
-        tank.transform.position = new Vector3(0, 1, 27.25f);
-        person.transform.position = new Vector3(0, 1, 30);
-        Engine.step();
+    [Fact]
+    public void a_tank_driven_into_infantry_crushes_them_unless_at_most_twice_their_mass()
+    {
+        Assert.False(run_over(20000));
+        person_script person = run_over(160);
         Assert.Equal(10, person.hp.hp);
     }
 }

@@ -142,7 +142,8 @@ public class gunnery_tests
         {
             a.thickness = 1e9f;
         }
-        play.place("Mk.L Enemy", mine.transform.position + new Vector3(0, 0, -30), 0);
+        tank_stats bot = play.place("Mk.L Enemy", mine.transform.position + new Vector3(0, 0, -30), 0);
+        bot.GetComponentInChildren<bot_driver>().enabled = false;
         for (int i = 0; i < 40 && !TAKING_DAMAGE.pic.enabled; i++)
         {
             play.run("wait 0.25");

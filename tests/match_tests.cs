@@ -91,12 +91,17 @@ public class match_tests
         play.run("key S 1", "wait 0.1");
         Assert.True(tank.transform.position.z < z - 1);
 
+        // R lifts a flipped tank upright for a second, then it falls back to the ground
+        float ground_y = tank.transform.position.y;
         tank.transform.rotation = Quaternion.Euler(0, 90, 180);
         play.run("wait 0.1");
         Assert.True(drive.press_r_image.activeSelf);
-        play.run("key R", "wait 1.5");
+        play.run("key R", "wait 0.9");
         Assert.True(tank.transform.up.y > 0.99f);
+        Assert.InRange(tank.transform.position.y, ground_y + 1.5f, ground_y + 2);
         Assert.False(drive.press_r_image.activeSelf);
+        play.run("wait 1.5");
+        Assert.Equal(ground_y, tank.transform.position.y, 3);
     }
 
     [Fact]

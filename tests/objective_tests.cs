@@ -1,44 +1,35 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class objective_tests
 {
-    // Keeps a tank in the cart's box for some frames, as a pushing tank would be.
-    static void push(tank_stats tank, cart_script cart, int frames)
-    {
-        for (int i = 0; i < frames && !AAA.GAMEOVER; i++)
-        {
-            tank.transform.position = cart.transform.position;
-            Engine.step();
-        }
-    }
-
     [Fact]
     public void a_friendly_tank_pushes_the_cart_along_its_rail_to_the_win_screen()
     {
         play.quiet_match();
+        cart_script cart = play.find<cart_script>();
+        Vector3 start = cart.transform.position;
+        // an enemy in the cart's box does not move it
+        tank_stats enemy = play.place("Mk.L Enemy", start, 0);
+        enemy.GetComponentInChildren<bot_driver>().enabled = false;
+        play.run("wait 2");
+        Assert.Equal(start, cart.transform.position);
+        Object.Destroy(enemy.gameObject);
+
         AAA.username = "Ann";
         tank_stats mine = play.spawn();
         play.run("key Alpha1", "wait 0.1");
-        cart_script cart = play.find<cart_script>();
-        Vector3 start = cart.transform.position;
-        push(mine, cart, 60);
-        Assert.InRange(cart.transform.position.z - start.z, 2.5f, 3);
-        Assert.InRange(AAA.SCORE, 0.35f, 0.4f);
-
-        mine.transform.position = new Vector3(0, 1, -50);
-        tank_stats enemy = play.place("Mk.L Enemy", cart.transform.position, 0);
-        play.run("wait 1.1");
-        Vector3 at = cart.transform.position;
-        push(enemy, cart, 60);
-        Assert.Equal(at, cart.transform.position);
-
-        Object.Destroy(enemy.gameObject);
-        push(mine, cart, 60 * 40);
+        for (int i = 0; i < 600 && !AAA.GAMEOVER; i++)
+        {
+            play.drive_toward(mine, cart.transform.position + cart.transform.forward, 1.5f);
+        }
+        Assert.True(cart.transform.position.z > start.z + 80);
         Assert.True(cart.WIN.activeSelf);
         Assert.True(AAA.GAMEOVER);
         end_card_ui card = cart.WIN.GetComponent<end_card_ui>();
-        Assert.Matches(@"^Ann - \d+\n$", card.scoreboard.text);
+        Assert.Equal("Ann - " + (int)AAA.SCORE + "\n", card.scoreboard.text);
+        Assert.True(AAA.SCORE > 5);
         Assert.Equal("Ann - 0\n", card.damageboard.text);
     }
 
@@ -46,10 +37,10 @@ public class objective_tests
     public void the_timer_counts_down_and_at_zero_the_match_is_lost()
     {
         play.match();
+        Assert.Contains("text timer: 09:59", play.run("show"));
         tank_stats mine = play.spawn();
         play.run("key Alpha2", "wait 0.1");
         timer clock = play.find<timer>();
-        Assert.Contains("text timer: 09:59", play.run("show"));
         clock.time = 125.5f;
         Assert.Contains("text timer: 02:05", play.run("wait 0.1", "show"));
         clock.time = 1;
@@ -78,30 +69,43 @@ public class objective_tests
     {
         play.quiet_match();
         teleporter porter = play.find<teleporter>();
-        tank_stats tank = play.place("Sidewinder", porter.transform.position, 0);
-        play.run("wait 0.1");
-        Assert.Equal(porter.teleport_to, tank.transform.position);
+        tank_stats tank = play.spawn();
+        float ground_y = tank.transform.position.y;
+        play.run("key Alpha1", "wait 0.1");
+        for (int i = 0; i < 600 && tank.transform.position.y < 5; i++)
+        {
+            play.drive_toward(tank, porter.transform.position, 0);
+        }
+        Assert.True(Vector3.Distance(porter.teleport_to, tank.transform.position) < 2);
+        play.run("wait 2");
+        Assert.Equal(ground_y, tank.transform.position.y, 3);
     }
 
     [Fact]
-    public void a_tank_touching_a_prop_gives_it_one_rigidbody_as_heavy_as_its_volume()
+    public void a_tank_driven_into_a_prop_gives_it_one_rigidbody_as_heavy_as_its_volume()
     {
         play.quiet_match();
-        play.run("wait 1");
-        destructible_script crate = play.find<destructible_script>();
+        tank_stats tank = play.spawn();
+        play.run("key Alpha1", "wait 0.1");
+        destructible_script crate = Object.FindObjectsOfType<destructible_script>().OrderBy(c => Vector3.Distance(c.transform.position, tank.transform.position)).First();
         Assert.Null(crate.GetComponent<Rigidbody>());
-        tank_stats tank = play.place("Sidewinder", crate.transform.position + new Vector3(0, 0, 2), 0);
-        play.run("wait 0.1");
-        tank.transform.position += new Vector3(0, 0, 1);
-        play.run("wait 0.1");
+        for (int i = 0; i < 600 && !crate.GetComponent<Rigidbody>(); i++)
+        {
+            play.drive_toward(tank, crate.transform.position, 0);
+        }
+        play.run("wait 1");
         Assert.Single(crate.gameObject.GetComponents<Rigidbody>());
         Assert.Equal(8, crate.GetComponent<Rigidbody>().mass);
+        Assert.Equal(1, crate.transform.position.y, 3);
     }
 
     [Fact]
     public void the_marker_faces_the_camera_and_keeps_its_size_on_screen_at_60_and_80()
     {
         play.quiet_match();
+        // the cart stays put, as a bot's waypoint probe in its box would push it
+        Object.Destroy(play.find<cart_script>());
+        play.run("wait 0.1");
         marker_script marker = play.find<marker_script>();
         Camera cam = Camera.main;
         float dist = Vector3.Distance(marker.transform.position, cam.transform.position);

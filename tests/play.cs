@@ -74,11 +74,22 @@ public static class play
         return go;
     }
 
-    // The tank that spawn_tank puts in the match, selected.
+    // The tank that spawn_tank puts in the match, selected, landed on the ground.
     public static tank_stats spawn()
     {
-        run("click spawn_tank", "wait 0.1");
+        run("click spawn_tank", "wait 1.5");
         return find<enable_controls>().stats;
+    }
+
+    // Types the driver's keys for a tenth of a second: turn toward a point, and drive on while it is
+    // ahead and farther than near.
+    public static void drive_toward(tank_stats tank, Vector3 point, float near)
+    {
+        Vector3 to = point - tank.transform.position;
+        float angle = Mathf.DeltaAngle(tank.transform.eulerAngles.y, (float)System.Math.Atan2(to.x, to.z) * Mathf.Rad2Deg);
+        to.y = 0;
+        bool turn = Mathf.Abs(angle) > 3, ahead = to.magnitude > near && Mathf.Abs(angle) < 45;
+        run(turn ? (angle > 0 ? "key D 0.1" : "key A 0.1") : "", ahead ? "key W 0.1" : "", turn || ahead ? "wait 0" : "wait 0.1");
     }
 
     // Holds keys for some frames, as the engine reads them.
