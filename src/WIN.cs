@@ -29,8 +29,11 @@ public class WIN : MonoBehaviour
         AAA.GAMEOVER = true;
         AAA.LOST = false;
         // The room is closed and hidden before leaving so nobody can join a match that has ended.
-        Photon.Pun.PhotonNetwork.CurrentRoom.IsOpen = false;
-        Photon.Pun.PhotonNetwork.CurrentRoom.IsVisible = false;
+        if (Photon.Pun.PhotonNetwork.IsConnected)
+        {
+            Photon.Pun.PhotonNetwork.CurrentRoom.IsOpen = false;
+            Photon.Pun.PhotonNetwork.CurrentRoom.IsVisible = false;
+        }
         Photon.Pun.PhotonNetwork.LeaveRoom(true);
     }
 }

@@ -197,9 +197,8 @@ public class bot_driver : MonoBehaviour
             set_inputs(0, 0);
             return;
         }
-        // The side is worked out from the destination, not the target, so the turn direction
-        // follows the last waypoint.
-        float side = Vector3.Dot((destination - view.transform.position), view.transform.right);
+        // Turns toward the side the target is on, and stops once facing it.
+        float side = Vector3.Dot((gunner.targeting.transform.position - view.transform.position), view.transform.right);
         if (Vector3.Angle(view.transform.forward, gunner.targeting.transform.position - view.transform.position) > angleamt)
         {
             if (side > 0)
@@ -212,6 +211,7 @@ public class bot_driver : MonoBehaviour
             }
             return;
         }
+        set_inputs(0, 0);
     }
 
     public void reorient()

@@ -106,7 +106,13 @@ public class cart_script : MonoBehaviour, IPunObservable
                 // destroy takes effect.
                 if (!destroyed)
                 {
-                    win();
+                    // Every player is sent the win; offline the RPC does not run, so win is called
+                    // directly.
+                    view.RPC(nameof(win), RpcTarget.All);
+                    if (!PhotonNetwork.IsConnected)
+                    {
+                        win();
+                    }
                 }
             }
         }
@@ -174,10 +180,15 @@ public class cart_script : MonoBehaviour, IPunObservable
         Invoke("stop_cart", 1f);
     }
 
+    [PunRPC]
     public void win()
     {
         WIN.SetActive(true);
         destroyed = true;
-        PhotonNetwork.Destroy(view);
+        // Only the owner removes the cart across the network; the others wait for that.
+        if (view.IsMine || !PhotonNetwork.IsConnected)
+        {
+            PhotonNetwork.Destroy(view);
+        }
     }
 }

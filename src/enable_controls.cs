@@ -34,7 +34,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
     public GameObject GUNNER_CTRLS;
 
     [HideInInspector]
-    public GameObject empty_tank_to_delete;
+    public List<GameObject> empty_tank_to_delete;
 
     [HideInInspector]
     public GameObject[] all_buttons;
@@ -263,7 +263,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
 
         if (Input.GetKeyDown(KeyCode.Alpha1))
         {
-            if(!settings_script.settings_active)
+            if(stats && !settings_script.settings_active)
             {
                 // Seats must be free, indicated by -1, and hp above 9000 is treated as not able to
                 // be joined, so these keys do nothing then.
@@ -279,7 +279,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
 
         if (Input.GetKeyDown(KeyCode.Alpha2))
         {
-            if(stats.max_crew >= 2 && !settings_script.settings_active)
+            if(stats && stats.max_crew >= 2 && !settings_script.settings_active)
             {
                 if (stats.crew_actor_nr[1] != -1 || stats.hp_counter.hp > 9000f)
                 {
@@ -403,7 +403,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
                 {
                     //all members are empty
 
-                    empty_tank_to_delete = current_tank.gameObject;
+                    empty_tank_to_delete.Add(current_tank.gameObject);
                     //force ownership
                     current_tank.view.RequestOwnership();
                     // The one second delay gives the ownership request time to be granted before
@@ -420,13 +420,15 @@ public class enable_controls : MonoBehaviourPunCallbacks
 
     public void delete_empty_tank()
     {
-        PhotonNetwork.Destroy(empty_tank_to_delete);
-        if(!empty_tank_to_delete.GetComponent<PhotonView>().IsMine)
+        // Each call takes the oldest of the tanks queued, one call each.
+        PhotonNetwork.Destroy(empty_tank_to_delete[0]);
+        if(!empty_tank_to_delete[0].GetComponent<PhotonView>().IsMine)
         {
 
             // Falls back to a local destroy when ownership did not transfer in time.
-            Destroy(empty_tank_to_delete);
+            Destroy(empty_tank_to_delete[0]);
         }
+        empty_tank_to_delete.RemoveAt(0);
         REFRESH_TANKLIST();
     }
 

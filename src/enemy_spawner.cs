@@ -11,8 +11,13 @@ public class enemy_spawner : MonoBehaviour
             return;
         }
 
-        InvokeRepeating("spawn_new_tanks", 3, 10);
-        InvokeRepeating("spawn_new_people", 1, 60);
+        // Only the master client spawns, as in starting_tanks, so the waves don't multiply with the
+        // players.
+        if (PhotonNetwork.IsMasterClient || !PhotonNetwork.IsConnected)
+        {
+            InvokeRepeating("spawn_new_tanks", 3, 10);
+            InvokeRepeating("spawn_new_people", 1, 60);
+        }
         starting_tanks();
 
     }

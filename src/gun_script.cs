@@ -111,6 +111,8 @@ public class gun_script : MonoBehaviour
         if (bot)
         { return; }
 
+        if (!guncam)
+        { guncam = GetComponent<Camera>(); }
         guncam.fieldOfView = ogfov;
         scope_sens = 1f;
         scope_vignette.SetActive(false);
@@ -283,9 +285,9 @@ public class gun_script : MonoBehaviour
 
         if(Input.mouseScrollDelta.y != 0f && guncam.fieldOfView != ogfov )
         {
-            guncam.fieldOfView -= Input.mouseScrollDelta.y * guncam.fieldOfView;
+            guncam.fieldOfView -= Input.mouseScrollDelta.y * guncam.fieldOfView * 0.1f;
             if(guncam.fieldOfView > 60)
-            { guncam.fieldOfView += Input.mouseScrollDelta.y * guncam.fieldOfView; }
+            { guncam.fieldOfView += Input.mouseScrollDelta.y * guncam.fieldOfView * 0.1f; }
         }
     }
 

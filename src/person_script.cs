@@ -65,7 +65,7 @@ public class person_script : MonoBehaviour
 			if (rand >= 2)
 			{
 				following_closest = false;
-				random_dir = new Vector3(Random.Range(-1f, 1f), 0, (int)Random.Range(-1, 1));
+				random_dir = new Vector3(Random.Range(-1f, 1f), 0, Random.Range(-1f, 1f));
 			}
 			else
 			{

@@ -38,6 +38,7 @@ public class tank_engine_sound : MonoBehaviour
         }
         else
         {
+            sound.volume = 0.5f * AAA.sfx_vol;
             // Pitch drops back to 1 whenever driving is off or there is no input, even while the
             // tank is still coasting.
             if (drive.enabled == false || (drive.side_input == 0 && drive.forward_input == 0))
@@ -49,7 +50,6 @@ public class tank_engine_sound : MonoBehaviour
                 // Pitch is 0.75 at rest speed and 1.25 at max_speed, so half of max_speed gives
                 // exactly 1. Example: max_speed 20 and speed 10 give 1 + (0.5 - 0.5) * 0.5 = 1.
                 sound.pitch = 1 + (((drive.vel.magnitude / max_speed) - 0.5f) * 0.5f);
-                sound.volume = 0.5f * AAA.sfx_vol;
             }
         }
     }

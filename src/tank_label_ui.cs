@@ -96,18 +96,19 @@ public class tank_label_ui : MonoBehaviour
             else
             {
                 allobjs.SetActive(false);
+                // The widest angle, so any shown label takes the focus from this one.
+                myangle = 180;
             }
         }
         else
         {
-            if (!cam)
+            if (!cam || !allobjs.activeSelf)
                 return;
             else
             {
                 myangle = Vector3.Angle(cam.transform.forward, stats.transform.position - cam.transform.position);
 
-                // Focus only moves to a label with a smaller angle, so a focused label whose tank
-                // is gone stays as the reference until another label beats its stored angle.
+                // Focus only moves to a label with a smaller angle; hidden labels take no part.
                 if (myangle < current_smallest_cam_angle.myangle)
                 {
                     current_smallest_cam_angle = this;

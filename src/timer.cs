@@ -128,8 +128,11 @@ public class timer : MonoBehaviourPunCallbacks
         }
 
         // The room is closed and hidden before leaving so that no one else joins the ended match.
-        PhotonNetwork.CurrentRoom.IsOpen = false;
-        PhotonNetwork.CurrentRoom.IsVisible = false;
+        if (PhotonNetwork.IsConnected)
+        {
+            PhotonNetwork.CurrentRoom.IsOpen = false;
+            PhotonNetwork.CurrentRoom.IsVisible = false;
+        }
 
         PhotonNetwork.LeaveRoom(true);
         Destroy(gameObject);

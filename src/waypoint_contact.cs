@@ -24,6 +24,12 @@ public class waypoint_contact : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
+        // Trigger messages reach a disabled script too; hits after the window don't count.
+        if (!enabled)
+        {
+            return;
+        }
+
         // Terrain, armor and Ignore Raycast colliders don't count as obstacles.
         if (other.GetComponent<Terrain>())
         {

@@ -59,6 +59,22 @@ public class bot_tests
     }
 
     [Fact]
+    public void a_bot_that_stops_near_its_target_turns_to_face_it()
+    {
+        play.quiet_match();
+        tank_stats target = play.place("Mk.Light", new Vector3(-8, 1, 0), 0);
+        tank_stats bot = play.place("Sidewinder Enemy", new Vector3(0, 1, 0), 0);
+        bot_driver driver = bot.GetComponentInChildren<bot_driver>();
+        play.run("wait 0.5");
+        // its waypoint search ends with a waypoint to the right, its target to the left
+        driver.CancelInvoke();
+        driver.start_drive_to(new Vector3(30, 1, 0));
+        play.run("wait 3");
+        Assert.False(driver.isDriving);
+        Assert.InRange(Vector3.Angle(bot.transform.forward, target.transform.position - bot.transform.position), 0, 31);
+    }
+
+    [Fact]
     public void a_flipped_bot_rights_itself_after_five_seconds()
     {
         play.quiet_match();
@@ -171,6 +187,8 @@ public class bot_tests
         tank.GetComponent<Rigidbody>().mass = mass;
         play.run("key Alpha1", "wait 0.1");
         person_script person = Object.Instantiate(Resources.Load<GameObject>("TANKS/person"), tank.transform.position + new Vector3(0, 0.1f, 30), Quaternion.identity).GetComponent<person_script>();
+        // unarmed, so no shot of its own at close range can touch its hp
+        Object.Destroy(person.GetComponent<person_gun>());
         for (int i = 0; i < 100 && person && Vector3.Distance(person.transform.position, tank.transform.position) > 2; i++)
         {
             play.drive_toward(tank, person.transform.position, 0);

@@ -33,11 +33,24 @@ public class gunnery_tests
         play.run("key LeftShift", "show");
         Assert.Equal(15, gun.guncam.fieldOfView);
         Assert.True(gun.scope_vignette.activeSelf);
-        play.run("scroll 0.5", "show");
-        Assert.Equal(7.5f, gun.guncam.fieldOfView);
+        // a notch of the wheel zooms a tenth in or out
+        play.run("scroll 1", "show");
+        Assert.Equal(13.5f, gun.guncam.fieldOfView, 3);
+        play.run("scroll -1", "show");
+        Assert.Equal(14.85f, gun.guncam.fieldOfView, 3);
         play.run("key Mouse1", "show");
         Assert.Equal(60, gun.guncam.fieldOfView);
         Assert.False(gun.scope_vignette.activeSelf);
+
+        // a gun with no camera set uses the one on its own object
+        play.quiet_match();
+        Resources.Load<GameObject>("TANKS/Mk.Light").GetComponentInChildren<gun_script>(true).guncam = null;
+        mine = play.spawn();
+        play.run("key Alpha2", "wait 0.1");
+        gun = mine.GetComponentInChildren<gun_script>();
+        Assert.Equal(gun.GetComponent<Camera>(), gun.guncam);
+        Assert.Equal(1, gun.scope_sens);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,14 @@ public class match_tests
     public void number_keys_take_and_leave_the_driver_and_gunner_seats()
     {
         enable_controls controls = play.match();
+        // with no tank chosen the keys do nothing
+        TextWriter stderr = System.Console.Error;
+        StringWriter errors = new StringWriter();
+        System.Console.SetError(errors);
+        play.run("key Alpha1", "key Alpha2", "wait 0.1");
+        System.Console.SetError(stderr);
+        Assert.Equal("", errors.ToString());
+
         tank_stats tank = play.spawn();
         play.run("key Alpha1", "show");
         Assert.True(tank.DRIVER_CTRLS.activeSelf);
@@ -68,7 +77,8 @@ public class match_tests
     [Fact]
     public void driving_moves_turns_and_reverses_the_tank_and_r_rights_it_when_flipped()
     {
-        play.match();
+        // no bots, as one in the tank's way would hold it up where it lands
+        play.quiet_match();
         tank_stats tank = play.spawn();
         play.run("key Alpha1", "wait 0.1");
         tank_driving_script drive = tank.GetComponentInChildren<tank_driving_script>();
@@ -91,8 +101,10 @@ public class match_tests
         play.run("key S 1", "wait 0.1");
         Assert.True(tank.transform.position.z < z - 1);
 
-        // R lifts a flipped tank upright for a second, then it falls back to the ground
+        // R lifts a flipped tank upright for a second, then it falls back to the ground, here clear
+        // of the props
         float ground_y = tank.transform.position.y;
+        tank.transform.position = new Vector3(0, ground_y, -50);
         tank.transform.rotation = Quaternion.Euler(0, 90, 180);
         play.run("wait 0.1");
         Assert.True(drive.press_r_image.activeSelf);

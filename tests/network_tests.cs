@@ -56,10 +56,11 @@ public class network_tests
     }
 
     [Fact]
-    public void a_leaving_player_frees_its_seats_and_its_empty_tank_is_removed()
+    public void a_leaving_player_frees_its_seats_and_the_empty_tanks_are_removed()
     {
         room("sandbox");
         tank_stats tank = play.spawn();
+        tank_stats other = play.spawn();
         play.run("join Bob");
 
         // Bob drives the tank, then leaves
@@ -70,6 +71,7 @@ public class network_tests
         Assert.True(tank);
         play.run("wait 1.1");
         Assert.False(tank);
+        Assert.False(other);
     }
 
     [Fact]

@@ -31,6 +31,15 @@ public class objective_tests
         Assert.Equal("Ann - " + (int)AAA.SCORE + "\n", card.scoreboard.text);
         Assert.True(AAA.SCORE > 5);
         Assert.Equal("Ann - 0\n", card.damageboard.text);
+
+        // in a room the win goes to every player through an RPC
+        play.start();
+        play.run("click multiplayer", "wait 1");
+        cart = play.find<cart_script>();
+        cart.progress = cart.rail.positionCount;
+        play.run("wait 0.1");
+        Assert.True(cart.WIN.activeSelf);
+        Assert.False(cart);
     }
 
     [Fact]
