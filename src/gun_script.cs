@@ -140,8 +140,6 @@ public class gun_script : MonoBehaviour
         {
             if (!crosshair)
             { crosshair = GetComponentInChildren<crosshair_ui>(); }
-            if (!guncam)
-            { guncam = GetComponent<Camera>(); }
             guncam.fieldOfView = ogfov;
 
         }
