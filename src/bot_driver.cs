@@ -241,7 +241,7 @@ public class bot_driver : MonoBehaviour
         if (view.IsMine || !PhotonNetwork.IsConnected)
         {
             target = null;
-            List<tank_stats> people = enable_controls.FRIENDLY_TANKS;
+            List<tank_stats> opponents = enable_controls.FRIENDLY_TANKS;
             if (enemy)
             {
                 // No opposing tanks: returns before rescheduling, so this bot stops picking
@@ -251,7 +251,7 @@ public class bot_driver : MonoBehaviour
                 else
                 {
                     target = enable_controls.FRIENDLY_TANKS[Random.Range(0, enable_controls.FRIENDLY_TANKS.Count)];
-                    people = enable_controls.FRIENDLY_TANKS;
+                    opponents = enable_controls.FRIENDLY_TANKS;
                 }
             }
             else
@@ -261,16 +261,16 @@ public class bot_driver : MonoBehaviour
                 else
                 {
                     target = enable_controls.RED_TANKS[Random.Range(0, enable_controls.RED_TANKS.Count)];
-                    people = enable_controls.RED_TANKS;
+                    opponents = enable_controls.RED_TANKS;
                 }
             }
-            for(int i = 0;i < people.Count; i++)
+            for(int i = 0;i < opponents.Count; i++)
             {
-                float dist_to_them = Vector3.SqrMagnitude(driving.stats.transform.position - people[i].transform.position);
+                float dist_to_them = Vector3.SqrMagnitude(driving.stats.transform.position - opponents[i].transform.position);
                 float dist_current = Vector3.SqrMagnitude(driving.stats.transform.position - target.transform.position);
                 if (dist_to_them < dist_current)
                 {
-                    target = people[i];
+                    target = opponents[i];
                 }
             }
             choose_waypoint_pos();

@@ -69,15 +69,15 @@ public class bullet_script : MonoBehaviour
                         AAA.SCORE += damage / 10f;
                         AAA.DAMAGE += (int)damage;
                     }
-                    GameObject a = Instantiate(Resources.Load<GameObject>("bullet hole"), hit.point, Quaternion.LookRotation(hit.normal, Vector3.up));
-                    a.transform.forward = hit.normal;
+                    GameObject hole = Instantiate(Resources.Load<GameObject>("bullet hole"), hit.point, Quaternion.LookRotation(hit.normal, Vector3.up));
+                    hole.transform.forward = hit.normal;
                     // Pulled 2 cm toward the shooter so the decal does not clip into the surface.
-                    a.transform.position = a.transform.position - transform.forward * 0.02f;
-                    a.transform.localScale = Vector3.one * trail_size * 1.4f;
-                    a.transform.parent = hit.collider.transform;
+                    hole.transform.position = hole.transform.position - transform.forward * 0.02f;
+                    hole.transform.localScale = Vector3.one * trail_size * 1.4f;
+                    hole.transform.parent = hit.collider.transform;
                     // Other clients get the hole by collider name and local position, since object
                     // references do not cross the network.
-                    hit.transform.GetComponentInParent<hp_script>().view.RPC("spawn_bullet_hole", RpcTarget.Others, hit.collider.name, a.transform.localPosition, a.transform.forward, trail_size * 1.4f);
+                    hit.transform.GetComponentInParent<hp_script>().view.RPC("spawn_bullet_hole", RpcTarget.Others, hit.collider.name, hole.transform.localPosition, hole.transform.forward, trail_size * 1.4f);
                 }
             }
             else
@@ -89,17 +89,17 @@ public class bullet_script : MonoBehaviour
                 {
                     // Light hits below 10 damage play a sound only about 20% of the time; heavier
                     // ricochets always play.
-                    bool dodoit = false;
+                    bool skip_sound = false;
                     string to_play = "ricochet";
                     if (damage < 10)
                     {
                         to_play = "ricochet light";
                         if (Random.Range(0f, 1f) > 0.2f)
                         {
-                            dodoit = true;
+                            skip_sound = true;
                         }
                     }
-                    if (!dodoit)
+                    if (!skip_sound)
                     {
                         FindObjectOfType<enable_controls>().view.RPC("PLAY_SOUND", RpcTarget.All, to_play, end_pos.x, end_pos.y, end_pos.z, 15, false);
                         // An RPC does not run offline, so the sound is played directly.

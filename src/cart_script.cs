@@ -83,13 +83,13 @@ public class cart_script : MonoBehaviour, IPunObservable
                     // Moves at 3 units per second along the flattened heading.
                     transform.position += transform.forward * Time.deltaTime * 3f * 1f;
 
-                    Vector3 mypos = rail.GetPosition(progress);
-                    mypos.y = 0;
-                    Vector3 a = transform.position;
-                    a.y = 0;
+                    Vector3 next_point = rail.GetPosition(progress);
+                    next_point.y = 0;
+                    Vector3 cart_pos = transform.position;
+                    cart_pos.y = 0;
                     // Distance is measured on the ground plane only, so a point counts as reached
                     // within 1 unit horizontally whatever its height.
-                    if (Vector3.Distance(mypos, a) < 1)
+                    if (Vector3.Distance(next_point, cart_pos) < 1)
                     {
                         progress++;
                     }

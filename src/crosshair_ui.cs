@@ -50,10 +50,10 @@ public class crosshair_ui : MonoBehaviour
     public void set_crosshair_pos(GameObject crosshair, float dist)
     {
         RaycastHit rch;
-        bool yippi = Physics.Raycast(ref_gun.transform.position, ref_gun.transform.forward, out rch, 1000f);
+        bool success = Physics.Raycast(ref_gun.transform.position, ref_gun.transform.forward, out rch, 1000f);
         // With no hit within 1000 units, the crosshair sits at 1000 units.
         float d = 1000f;
-        if (yippi)
+        if (success)
         {
             d = rch.distance;
         }
@@ -68,9 +68,9 @@ public class crosshair_ui : MonoBehaviour
     public void set_crosshair_pos(GameObject crosshair)
     {
         RaycastHit rch;
-        bool yippi = Physics.Raycast(ref_gun.transform.position, ref_gun.transform.forward, out rch, 1000f);
+        bool success = Physics.Raycast(ref_gun.transform.position, ref_gun.transform.forward, out rch, 1000f);
         float d = 1000f;
-        if(yippi)
+        if(success)
         {
             d = rch.distance;
         }

@@ -456,7 +456,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
 
             // Slots for bot tanks stay null, and Destroy on null is harmless.
             all_buttons = new GameObject[ALL_TANKS.Length];
-            int a = -150;
+            int button_y = -150;
             for (int i = 0; i < ALL_TANKS.Length; i++)
             {
                 if(!ALL_TANKS[i].bot)
@@ -464,7 +464,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
                     join_text.SetActive(true);
 
                     GameObject this_button = Instantiate(list_button_template, GetComponentInChildren<Canvas>().transform);
-                    this_button.GetComponent<RectTransform>().anchoredPosition = new Vector3(360, a);
+                    this_button.GetComponent<RectTransform>().anchoredPosition = new Vector3(360, button_y);
                     this_button.GetComponent<tank_select_button>().assigned_tank = ALL_TANKS[i];
                     this_button.GetComponent<tank_select_button>().controls = this;
 
@@ -477,7 +477,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
 
 
                     all_buttons[i] = this_button;
-                    a -= 50;
+                    button_y -= 50;
                 }
                 
             }

@@ -67,15 +67,15 @@ public class enemy_spawner : MonoBehaviour
             for (int i = 0; i < how_many_mediums; i++)
             {
                 int r = Random.Range(-2, 4);
-                string name = "Mk.L Enemy";
+                string tank_name = "Mk.L Enemy";
                 if (r == 2)
-                    name = "Sidewinder Enemy";
+                    tank_name = "Sidewinder Enemy";
                 if (r == 3)
-                    name = "Boat Machine Enemy";
+                    tank_name = "Boat Machine Enemy";
                 Vector3 pos = new Vector3(Random.Range(-200, 200), 10, Random.Range(400, 700));
                 if (PhotonNetwork.IsConnected)
                 {
-                    PhotonView[] views = PhotonNetwork.Instantiate("TANKS/" + name, pos, Quaternion.Euler(0, 0, 0)).GetComponentsInChildren<PhotonView>();
+                    PhotonView[] views = PhotonNetwork.Instantiate("TANKS/" + tank_name, pos, Quaternion.Euler(0, 0, 0)).GetComponentsInChildren<PhotonView>();
 
                     for (int j = 0; j < views.Length; j++)
                     {
@@ -85,7 +85,7 @@ public class enemy_spawner : MonoBehaviour
                 }
                 else 
                 {
-                    PhotonView[] views = GameObject.Instantiate(Resources.Load<GameObject>("TANKS/" + name), pos, Quaternion.Euler(0, 0, 0)).GetComponentsInChildren<PhotonView>();
+                    PhotonView[] views = GameObject.Instantiate(Resources.Load<GameObject>("TANKS/" + tank_name), pos, Quaternion.Euler(0, 0, 0)).GetComponentsInChildren<PhotonView>();
 
                     for (int j = 0; j < views.Length; j++)
                     {
@@ -136,9 +136,9 @@ public class enemy_spawner : MonoBehaviour
         if (enable_controls.ALL_PEOPLE.Length <= (20 + (p - 1) * 8))
         {
             //people
-            int how_many_peopleS = Random.Range(1, 8);
+            int how_many_people = Random.Range(1, 8);
             Vector3 pos = new Vector3(Random.Range(-200, 200), 10, Random.Range(300, 600));
-            for (int i = 0; i < how_many_peopleS; i++)
+            for (int i = 0; i < how_many_people; i++)
             {
                 if (PhotonNetwork.IsConnected)
                 {

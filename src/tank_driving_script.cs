@@ -182,7 +182,7 @@ public class tank_driving_script : MonoBehaviour
 			vel = vel.normalized * max_speed;
 		}
 		stats.transform.position += vel * Time.deltaTime;
-		Vector3 tmp = stats.transform.rotation.eulerAngles;
+		Vector3 hull_euler = stats.transform.rotation.eulerAngles;
 
 		float forward_rot = 1;
 		if (forward_input >= 0)
@@ -209,8 +209,8 @@ public class tank_driving_script : MonoBehaviour
 			vel = Vector3.Lerp(vel, stats.transform.forward * vel.magnitude, Time.deltaTime * 2);
 		}
 
-		tmp.y += forward_rot * traverse_speed * Time.deltaTime * side_input;
-		stats.transform.rotation = Quaternion.Euler(tmp);
+		hull_euler.y += forward_rot * traverse_speed * Time.deltaTime * side_input;
+		stats.transform.rotation = Quaternion.Euler(hull_euler);
 
 		if (side_input != 0 && GUNNER_CTRLS)
 		{

@@ -58,11 +58,11 @@ public class ui_thickness_text : MonoBehaviour
                         // outgrows pen. For example, pen 50 against 100 mm gives an even red and
                         // green mix of 0.5 each.
                         float percentpen = pen / thick;
-                        Color rcfcolor = new Color(0, 0, 0);
-                        rcfcolor.r = 1 - percentpen;
-                        rcfcolor.g = percentpen;
+                        Color pen_color = new Color(0, 0, 0);
+                        pen_color.r = 1 - percentpen;
+                        pen_color.g = percentpen;
 
-                        text.color = rcfcolor;
+                        text.color = pen_color;
                     }
                     else
                     {
