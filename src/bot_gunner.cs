@@ -77,7 +77,7 @@ public class bot_gunner : MonoBehaviour
             }
             if (closest_so_far)
             {
-                targeting = closest_so_far.gameObject;
+                targeting = closest_so_far;
             }
             if (targeting)
                 check_partial_cover();
@@ -166,13 +166,13 @@ public class bot_gunner : MonoBehaviour
             person = hit.transform.GetComponent<person_script>();
             if (guy)
             {
-                offset_right = right * 1;
-                offset_up = up * 1;
+                offset_right = right;
+                offset_up = up;
             }
             if (person)
             {
-                offset_right = right * 1;
-                offset_up = up * 1;
+                offset_right = right;
+                offset_up = up;
             }
         }
         // A bool return, true when the ray hit a person or an hp_script.

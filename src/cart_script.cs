@@ -81,7 +81,7 @@ public class cart_script : MonoBehaviour, IPunObservable
                     // higher or lower.
                     transform.forward = new Vector3(transform.forward.x, 0, transform.forward.z);
                     // Moves at 3 units per second along the flattened heading.
-                    transform.position += transform.forward * Time.deltaTime * 3f * 1f;
+                    transform.position += transform.forward * Time.deltaTime * 3f;
 
                     Vector3 next_point = rail.GetPosition(progress);
                     next_point.y = 0;

@@ -175,7 +175,7 @@ public class enable_controls : MonoBehaviourPunCallbacks
         GUNNER_CTRLS = stats.GUNNER_CTRLS;
         if (GUNNER_CTRLS)
         {
-            GUNNER_CTRLS?.SetActive(false);
+            GUNNER_CTRLS.SetActive(false);
         }
 
         // The spectator camera follows the chosen tank until the player takes a seat.

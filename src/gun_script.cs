@@ -207,7 +207,7 @@ public class gun_script : MonoBehaviour
 
         sound.volume = AAA.sfx_vol;
         sound.Play();
-        enbl_ctrls.view.RPC("PLAY_SOUND", RpcTarget.Others, new object[] {sound.clip.name, transform.position.x ,transform.position.y ,transform.position.z ,(int)sound.minDistance, false });
+        enbl_ctrls.view.RPC("PLAY_SOUND", RpcTarget.Others, sound.clip.name, transform.position.x, transform.position.y, transform.position.z, (int)sound.minDistance, false);
 
         if (reload_bars)
         {
@@ -531,7 +531,6 @@ public class gun_script : MonoBehaviour
     public void create_spread()
     {
         float diff = max_inaccuracy - inaccuracy;
-        diff /= 1f;
         current_inaccuracy += diff * 2f * Time.deltaTime;
     }
     public void dispersion()

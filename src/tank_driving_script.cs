@@ -169,7 +169,7 @@ public class tank_driving_script : MonoBehaviour
 			vel_speedup = 4;
 		}
 		// Slows the tank by acc per second along its current direction.
-		vel -= (vel - vel + vel.normalized * acc) * Time.deltaTime;
+		vel -= vel.normalized * acc * Time.deltaTime;
 		// Below 0.1 speed is snapped to zero so it does not creep.
 		if (vel.magnitude < 0.1f)
 		{

@@ -133,7 +133,6 @@ public class tank_label_ui : MonoBehaviour
         dist /= 100000;
         // The return value is discarded, so dist is not actually clamped.
         Mathf.Clamp01(dist);
-        dist *= 1;
         opac = 0.125f - dist;
 
         canvas.sortingOrder = -5;

@@ -110,9 +110,7 @@ public class tank_stats : MonoBehaviourPunCallbacks
 
                 FindObjectOfType<enable_controls>().PLAY_SOUND("explode", transform.position.x, transform.position.y, transform.position.z, 250, false);
 
-                var boom = Instantiate(explosion, transform.position, transform.rotation);
-                var bang = boom.GetComponent<bang_script>();
-                bang.size = 20;
+                Instantiate(explosion, transform.position, transform.rotation).GetComponent<bang_script>().size = 20;
 
                 // The wreck stays for 5 seconds before removal.
                 Invoke("delete_me", 5);
