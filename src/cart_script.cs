@@ -10,8 +10,8 @@ using Photon.Realtime;
 public class cart_script : MonoBehaviour, IPunObservable
 {
 
-    //which line is this cart on?
     public bool touching;
+    //which line is this cart on?
     public LineRenderer rail;
 
     //how many charging stations has it passed?

@@ -47,8 +47,6 @@ public class tank_info_ui : MonoBehaviour
         }
 
         Color fill_color = new Color(0, 0, 0, 0.5f);
-        // This is integer division if hp and max_hp are both ints, so the colour is either full
-        // red or full green.
         fill_color.r = 1 - (looking_stats.hp_counter.hp / looking_stats.max_hp);
         fill_color.g = (looking_stats.hp_counter.hp / looking_stats.max_hp);
         fill_hp_slider.color = fill_color;                    //change hp actual color

@@ -19,7 +19,6 @@ public class ui_hp_box_fill_script : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Integer division if hp is an int, so the fill only shows red or green.
         float percent = stats.hp_counter.hp / og_hp;
 
         Color fill_color = new Color(0, 0, 0, 0.5f);
